@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Gaia;
 using DralaLio.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;

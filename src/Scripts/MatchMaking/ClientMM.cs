@@ -7,7 +7,6 @@ using LiteNetLib.Utils;
 using MoreMountains.Tools;
 using MoreMountains.TopDownEngine;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public class ClientMM : SingletonMB<ClientMM>, INetEventListener
 {
@@ -223,7 +222,7 @@ public class ClientMM : SingletonMB<ClientMM>, INetEventListener
     public void OnNetworkLatencyUpdate(NetPeer peer, int latency)
     { }
 
-    public void OnNetworkReceive(NetPeer peer, NetPacketReader reader, DeliveryMethod deliveryMethod)
+    public void OnNetworkReceive(NetPeer peer, NetPacketReader reader, byte channelNumber, DeliveryMethod deliveryMethod)
     {
         netPacketProcessor.ReadAllPackets(reader, peer);
     }

@@ -84,6 +84,7 @@ public class LobbyState_StartGame : LobbyStateBase
         int idGameMode = SingletonMB<UIPlayerSelectionOnline>.Instance.onlineHolder.GetCurrentModeId();
         MultiplayerModeData gameMode = SingletonMB<GameModeInventory>.Instance.MultiplayerModes[idGameMode];
         List<PlayerMatchInfo> ids = lobby.Players.Values.Select(el => el.GetPlayerMatchInfo()).ToList();
+        SingletonMB<GameType>.Instance.InitializeGameModeData(gameMode);
         gameMode = SingletonMB<GameType>.Instance.gameModeData;
         string sceneName = SingletonMB<GameType>.Instance.GetSceneName(gameMode);
 

@@ -1,6 +1,5 @@
 using DralaLio;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace DralaLio.UI

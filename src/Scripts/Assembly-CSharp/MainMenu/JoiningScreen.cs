@@ -5,7 +5,6 @@ using FMOD.Studio;
 using FMODUnity;
 using BrunoMikoski.AnimationSequencer;
 using DG.Tweening;
-using LinkClientServer;
 using MoreMountains.Tools;
 using MoreMountains.TopDownEngine;
 using DralaLio.UI;
@@ -110,6 +109,8 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 	{
 		gameModeInventory = SingletonMB<GameModeInventory>.Instance;
 		modeSelection.Init(gameModeInventory.MultiplayerModes.Cast<GameModeData>().ToList());
+		singlePlayerModeSelection.Init(gameModeInventory.MultiplayerModes.Cast<GameModeData>().ToList());
+		SingletonMB<PlayerSelection>.Instance.players = players;
 	}
 
 	protected void Reset()
@@ -494,7 +495,7 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 		modelHolder.LayoutUI.gameObject.SetActive(value: true);
 		canvasIntro.SetActive(value: false);
 		modeSelection.gameObject.SetActive(value: false);
-		transitionBetweenMenuCoroutine = StartCoroutine(SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().StartHideModeSelectionSequence());
+		transitionBetweenMenuCoroutine = StartCoroutine(EndTransition(SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().StartHideModeSelectionSequence()));
 		for (int i = 0; i < players.Count; i++)
 		{
 			Player playerByIndex = ReInput.players.GetPlayer(i);
@@ -541,7 +542,13 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 		modeSelection.gameObject.SetActive(value: false);
 		modeSelectionBG.gameObject.SetActive(value: true);
 		modeSelectionBG.rectTransform.DOLocalMoveY(0f, 1.5f).SetEase(Ease.OutBounce);
-		transitionBetweenMenuCoroutine = StartCoroutine(SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().StartShowModeSelectionSequence(1.5f));
+		transitionBetweenMenuCoroutine = StartCoroutine(EndTransition(SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().StartShowModeSelectionSequence(1.5f)));
+	}
+
+	private IEnumerator EndTransition(IEnumerator transition)
+	{
+		yield return StartCoroutine(transition);
+		transitionBetweenMenuCoroutine = null;
 	}
 
 	public void ModeSelectionBGSetActive(bool val)

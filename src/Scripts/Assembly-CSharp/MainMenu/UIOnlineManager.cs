@@ -1,4 +1,3 @@
-using LinkClientServer;
 using DralaLio.UI;
 using UnityEngine;
 

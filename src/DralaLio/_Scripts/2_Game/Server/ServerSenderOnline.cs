@@ -1,7 +1,6 @@
 using System.Linq;
 using LiteNetLib;
-using Shared;
-using Shared.Data;
+using LinkServer;
 using UnityEngine;
 
 public class ServerSenderOnline : IServiceGameServer

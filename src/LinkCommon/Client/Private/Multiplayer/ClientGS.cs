@@ -92,6 +92,7 @@ public class ClientGS : SingletonMB<ClientGS>, INetEventListener, INatPunchListe
         netPacketProcessor.SubscribeReusable<GamePackets.GS_SpawnPlayer, NetPeer>(GS_SpawnPlayer);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_PlayerKillEvent, NetPeer>(GS_PlayerKillEvent);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_DodgeBall_UpdateImpact, NetPeer>(GS_DodgeBall_UpdateImpact);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_SpikeBall_Retract, NetPeer>(GS_SpikeBall_Retract);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_SpawnerPlayerSpawn, NetPeer>(GS_SpawnerPlayerSpawn);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_SpawnerBallSpawn, NetPeer>(GS_SpawnerBallSpawn);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_LedPanelImpact, NetPeer>(GS_LedPanelImpact);
@@ -133,12 +134,24 @@ public class ClientGS : SingletonMB<ClientGS>, INetEventListener, INatPunchListe
         netPacketProcessor.SubscribeReusable<GamePackets.GS_TimerExploseBall_Start, NetPeer>(GS_TimerExploseBall_Start);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_TimerExploseBall_Blink, NetPeer>(GS_TimerExploseBall_Blink);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_TimerExploseBall_Explosion, NetPeer>(GS_TimerExploseBall_Explosion);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_Tile_StartFalling, NetPeer>(GS_Tile_StartFalling);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_Tile_Fell, NetPeer>(GS_Tile_Fell);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_Sumo_PlayPlayerFallFx, NetPeer>(GS_Sumo_PlayPlayerFallFx);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_HotPotato_StartNewStrikeTimer, NetPeer>(GS_HotPotato_StartNewStrikeTimer);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_HotPotato_StrikeAndDelayDeath, NetPeer>(GS_HotPotato_StrikeAndDelayDeath);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_HotPotato_HandleToClosestPlayer, NetPeer>(GS_HotPotato_HandleToClosestPlayer);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_HotPotato_AddModifier, NetPeer>(GS_HotPotato_AddModifier);
         netPacketProcessor.SubscribeReusable<GamePackets.GS_HotPotato_RemoveModifier, NetPeer>(GS_HotPotato_RemoveModifier);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_HotPotato_ShowGhost, NetPeer>(GS_HotPotato_ShowGhost);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_HotPotato_HideGhost, NetPeer>(GS_HotPotato_HideGhost);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_LedPanel_ExtraTime, NetPeer>(GS_LedPanel_ExtraTime);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_LedPanel_GoldenGoal, NetPeer>(GS_LedPanel_GoldenGoal);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_LedPanel_RainbowBall, NetPeer>(GS_LedPanel_RainbowBall);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_ValidateTutoKick, NetPeer>(GS_ValidateTutoKick);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_ValidateTutoRoll, NetPeer>(GS_ValidateTutoRoll);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_StartTutoFight, NetPeer>(GS_StartTutoFight);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_Idol_Droped, NetPeer>(GS_Idol_Droped);
+        netPacketProcessor.SubscribeReusable<GamePackets.GS_Idol_Picked_Up, NetPeer>(GS_Idol_Picked_Up);
 
         netClient = new NetManager(this)
         {
@@ -317,6 +330,11 @@ public class ClientGS : SingletonMB<ClientGS>, INetEventListener, INatPunchListe
     void GS_DodgeBall_UpdateImpact(GamePackets.GS_DodgeBall_UpdateImpact packet, NetPeer peer)
     {
         ServiceGameListenerClient?.DodgeBall_UpdateImpact(packet.BallId, (Team)packet.Team);
+    }
+
+    void GS_SpikeBall_Retract(GamePackets.GS_SpikeBall_Retract packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.SpikeBall_Retract(packet.BallId);
     }
 
     void GS_SpawnerPlayerSpawn(GamePackets.GS_SpawnerPlayerSpawn packet, NetPeer peer)
@@ -522,6 +540,16 @@ public class ClientGS : SingletonMB<ClientGS>, INetEventListener, INatPunchListe
         ServiceGameListenerClient?.TimerExploseBall_Explosion(packet.Id, packet.Position);
     }
 
+    void GS_Tile_StartFalling(GamePackets.GS_Tile_StartFalling packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.Tile_StartFalling(packet.TileId);
+    }
+
+    void GS_Tile_Fell(GamePackets.GS_Tile_Fell packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.Tile_Fell(packet.TileId);
+    }
+
     void GS_Sumo_PlayPlayerFallFx(GamePackets.GS_Sumo_PlayPlayerFallFx packet, NetPeer peer)
     {
         ServiceGameListenerClient?.Sumo_PlayPlayerFallFx(packet.Position);
@@ -550,6 +578,56 @@ public class ClientGS : SingletonMB<ClientGS>, INetEventListener, INatPunchListe
     void GS_HotPotato_RemoveModifier(GamePackets.GS_HotPotato_RemoveModifier packet, NetPeer peer)
     {
         ServiceGameListenerClient?.HotPotato_RemoveModifier(packet.Id);
+    }
+
+    void GS_HotPotato_ShowGhost(GamePackets.GS_HotPotato_ShowGhost packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.HotPotato_ShowGhost(packet.Id);
+    }
+
+    void GS_HotPotato_HideGhost(GamePackets.GS_HotPotato_HideGhost packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.HotPotato_HideGhost();
+    }
+
+    void GS_LedPanel_ExtraTime(GamePackets.GS_LedPanel_ExtraTime packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.LedPanel_ExtraTime();
+    }
+
+    void GS_LedPanel_GoldenGoal(GamePackets.GS_LedPanel_GoldenGoal packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.LedPanel_GoldenGoal();
+    }
+
+    void GS_LedPanel_RainbowBall(GamePackets.GS_LedPanel_RainbowBall packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.LedPanel_RainbowBall();
+    }
+
+    void GS_ValidateTutoKick(GamePackets.GS_ValidateTutoKick packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.ValidateTutoKick(packet.Id);
+    }
+
+    void GS_ValidateTutoRoll(GamePackets.GS_ValidateTutoRoll packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.ValidateTutoRoll(packet.Id);
+    }
+
+    void GS_StartTutoFight(GamePackets.GS_StartTutoFight packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.StartTutoFight();
+    }
+
+    void GS_Idol_Droped(GamePackets.GS_Idol_Droped packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.Idol_Droped(packet.Id);
+    }
+
+    void GS_Idol_Picked_Up(GamePackets.GS_Idol_Picked_Up packet, NetPeer peer)
+    {
+        ServiceGameListenerClient?.Idol_Picked_Up(packet.Id);
     }
 
     #endregion
@@ -605,7 +683,7 @@ public class ClientGS : SingletonMB<ClientGS>, INetEventListener, INatPunchListe
         Latency = latency;
     }
 
-    public void OnNetworkReceive(NetPeer peer, NetPacketReader reader, DeliveryMethod deliveryMethod)
+    public void OnNetworkReceive(NetPeer peer, NetPacketReader reader, byte channelNumber, DeliveryMethod deliveryMethod)
     {
         netPacketProcessor.ReadAllPackets(reader, peer);
     }

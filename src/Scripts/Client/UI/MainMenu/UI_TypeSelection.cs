@@ -51,11 +51,11 @@ public class UI_TypeSelection : MonoBehaviour
         EventSystem.current.SetSelectedGameObject(null);
     }
 
-    public void Show(bool show)
+    public void Show(bool state)
     {
-        panel.SetActive(show);
+        panel.SetActive(state);
 
-        if (show)
+        if (state)
         {
             EventSystem.current.sendNavigationEvents = true;
             EventSystem.current.SetSelectedGameObject(typeSelectionMainButton);

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Rewired;
-using Rewired.Integration.UnityUI.Examples;
 
 namespace DralaLio.UI
 {

@@ -35,7 +35,7 @@ public class MenuControllerAssigner : MonoBehaviour
         {
             if (!ReInput.controllers.IsControllerAssigned(joy.type, joy.id) && joy.GetAnyButtonDown())
             {
-                if (mainMenuUI.CurrentScreen == MainMenuUI.MenuScreens.Title)
+                if (mainMenuUI.CurrentScreen == MenuScreen.Intro)
                 {
                     mainMenuUI.PlayHideIntro();
                 }

@@ -1,6 +1,5 @@
 using BrunoMikoski.AnimationSequencer;
 
-using Client;
 
 using UnityEngine;
 using UnityEngine.UI;

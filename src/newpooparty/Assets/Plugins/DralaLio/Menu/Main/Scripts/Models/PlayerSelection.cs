@@ -5,9 +5,7 @@ using UnityEngine.Events;
 using Rewired;
 using System.Collections;
 using System.Collections.Generic;
-using Michsky.MUIP;
 using System.Linq;
-using Client;
 
 namespace DralaLio.UI
 {

@@ -1,0 +1,4 @@
+public interface IPlayerMatch
+{
+    byte PlayerId { get; }
+}

@@ -1,0 +1,4 @@
+public class ClientGSHolder : SingletonMB<ClientGSHolder>
+{
+    public ClientGS clientGS;
+}

@@ -1,0 +1,38 @@
+// Stand-in for BrunoMikoski's AnimationSequencer plug-in: a component whose animation lasts `duration` seconds;
+// Play runs it (IsPlaying), then invokes onFinished; the scene wires onFinished as the editor did.
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace BrunoMikoski.AnimationSequencer
+{
+    public class AnimationSequencerController : MonoBehaviour
+    {
+        public float duration = 0.5f;
+        public UnityEvent onFinished = new UnityEvent();
+        private Sequence playing;
+
+        public bool IsPlaying => playing != null && playing.IsPlaying();
+
+        public void Play()
+        {
+            Kill();
+            playing = DOTween.Sequence().AppendInterval(duration);
+            playing.OnComplete(() =>
+            {
+                playing = null;
+                onFinished.Invoke();
+            });
+        }
+
+        public void Kill(bool complete = false)
+        {
+            if (playing != null)
+            {
+                Sequence sequence = playing;
+                playing = null;
+                sequence.Kill(complete);
+            }
+        }
+    }
+}
