@@ -11,10 +11,7 @@ public class MainMenuTests
 {
     private static (Game game, MainMenuScene scene) OpenMainMenu()
     {
-        Game game = Game.Start();
-        game.Wait(1);
-        game.Press(2, "ButtonA");
-        game.Wait(1.5f);
+        Game game = Menus.OpenMainMenu();
         return (game, game.Scene);
     }
 
@@ -23,37 +20,29 @@ public class MainMenuTests
     [Fact]
     public void TitleAssignsTheFirstJoystickAndTheRibbonMenuNavigatesWithHoverSoundsAndGoesBack()
     {
-        List<string> log = new List<string>();
-        Debug.Logged += log.Add;
-        try
-        {
-            (Game game, MainMenuScene scene) = OpenMainMenu();
+        using LogLines log = new LogLines();
+        (Game game, MainMenuScene scene) = OpenMainMenu();
 
-            Assert.Contains(ReInput.GetJoystick(2), ReInput.players.GetPlayer(0).controllers.Controllers);
-            Assert.False(scene.Intro.activeSelf);
-            Assert.Equal(MenuScreen.MainMenu, scene.MainMenu.CurrentScreen);
-            Assert.Equal(scene.PlayButton.gameObject, Selected);
+        Assert.Contains(ReInput.GetJoystick(2), ReInput.players.GetPlayer(0).controllers.Controllers);
+        Assert.False(scene.Intro.activeSelf);
+        Assert.Equal(MenuScreen.MainMenu, scene.MainMenu.CurrentScreen);
+        Assert.Equal(scene.PlayButton.gameObject, Selected);
 
-            int hovers = log.Count(line => line.EndsWith("event:/UI/Hover"));
-            game.Press(2, "UIVertical", -1);
-            Assert.Equal(scene.SingleButton.gameObject, Selected);
-            game.Press(2, "UIVertical");
-            Assert.Equal(scene.PlayButton.gameObject, Selected);
-            Assert.Equal(hovers + 2, log.Count(line => line.EndsWith("event:/UI/Hover")));
+        int hovers = log.Count(line => line.EndsWith("event:/UI/Hover"));
+        game.Press(2, "UIVertical", -1);
+        Assert.Equal(scene.SingleButton.gameObject, Selected);
+        game.Press(2, "UIVertical");
+        Assert.Equal(scene.PlayButton.gameObject, Selected);
+        Assert.Equal(hovers + 2, log.Count(line => line.EndsWith("event:/UI/Hover")));
 
-            game.Press(2, "ButtonB");
-            game.Wait(1.5f);
-            Assert.Equal(MenuScreen.Intro, scene.MainMenu.CurrentScreen);
-            Assert.True(scene.Intro.activeSelf);
+        game.Press(2, "ButtonB");
+        game.Wait(1.5f);
+        Assert.Equal(MenuScreen.Intro, scene.MainMenu.CurrentScreen);
+        Assert.True(scene.Intro.activeSelf);
 
-            game.Press(2, "ButtonA");
-            game.Wait(1.5f);
-            Assert.Equal(MenuScreen.MainMenu, scene.MainMenu.CurrentScreen);
-        }
-        finally
-        {
-            Debug.Logged -= log.Add;
-        }
+        game.Press(2, "ButtonA");
+        game.Wait(1.5f);
+        Assert.Equal(MenuScreen.MainMenu, scene.MainMenu.CurrentScreen);
     }
 
     [Fact]
