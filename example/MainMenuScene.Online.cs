@@ -1,5 +1,5 @@
-// The main menu scene, continued: the online section (connecting, connection failed, the rooms list, the online player selection)
-// and its matchmaking client, which looks for the matchmaking server on this machine.
+// The main menu scene, continued: the online section (connecting, connection failed, the rooms list, the online player selection,
+// which comes last so that a screen leaving the section goes first) and its matchmaking client, which looks for the server on this machine.
 using System.Collections.Generic;
 using DralaLio.UI;
 using TMPro;
@@ -20,24 +20,6 @@ public partial class MainMenuScene
     {
         ClientMM = Add<ClientMM>(Node("ClientMM", managers), new { localServer = true });
         OnlineCanvas = Node("Online", canvas, false);
-
-        GameObject selection = Node("PlayerSelectionOnline", OnlineCanvas);
-        GameObject hold = Node("HoldToStart", selection, false);
-        GameObject fillHolder = Node("FillHolder", hold);
-        Tmp("Text", hold.transform, "Hold A to start");
-        HoldToStart = Add<HoldToStart>(hold, new { fillHolder, fill = Img("Fill", fillHolder.transform), fillSpeed = 1f, unfillSpeed = 2f, validationDuration = 0.3f, validationPunchForce = 0.2f });
-        PlayerSelectionOnline = Add<UIPlayerSelectionOnline>(selection, new
-        {
-            playerPanel = PlayerPrefab.gameObject,
-            playerPanels = new List<GameObject>(),
-            modelHolder = ModelHolder,
-            roomStartRequest = HoldToStart,
-            localHolder = Node("LocalHolder", selection),
-            text = Tmp("Text", selection.transform),
-            pressA = Node("PressA", selection),
-            onlineHolder = BuildModeSelectionPanel("OnlineModeSelection", selection.transform)
-        });
-        HoldToStart.onValidate.AddListener(PlayerSelectionOnline.RequestStartRoom);
 
         GameObject connecting = Node("Connecting", OnlineCanvas, false);
         Tmp("Text", connecting.transform, "Connecting...");
@@ -65,6 +47,24 @@ public partial class MainMenuScene
             roomElements = new List<UI_RoomElement>(),
             UIRoomCreation = roomCreation
         });
+
+        GameObject selection = Node("PlayerSelectionOnline", OnlineCanvas);
+        GameObject hold = Node("HoldToStart", selection, false);
+        GameObject fillHolder = Node("FillHolder", hold);
+        Tmp("Text", hold.transform, "Hold A to start");
+        HoldToStart = Add<HoldToStart>(hold, new { fillHolder, fill = Img("Fill", fillHolder.transform), fillSpeed = 1f, unfillSpeed = 2f, validationDuration = 0.3f, validationPunchForce = 0.2f });
+        PlayerSelectionOnline = Add<UIPlayerSelectionOnline>(selection, new
+        {
+            playerPanel = PlayerPrefab.gameObject,
+            playerPanels = new List<GameObject>(),
+            modelHolder = ModelHolder,
+            roomStartRequest = HoldToStart,
+            localHolder = Node("LocalHolder", selection),
+            text = Tmp("Text", selection.transform),
+            pressA = Node("PressA", selection),
+            onlineHolder = BuildModeSelectionPanel("OnlineModeSelection", selection.transform)
+        });
+        HoldToStart.onValidate.AddListener(PlayerSelectionOnline.RequestStartRoom);
 
         OnlineManager = Add<UIOnlineManager>(Node("UIOnlineManager", managers), new
         {

@@ -192,13 +192,18 @@ public partial class MainMenuScene
         Ruban.hideRubantoIntroAnimationSequencer = Sequencer("HideRuban", ruban.transform, 0.5f, Ruban.Hide, Ruban.DisableButtons, MainMenu.OnRubanHiden);
         Set(MainMenu, "rubanMenu", Ruban);
         Set(MainMenu, "hideMainMenuAnimationSequencer", Sequencer("HideMainMenu", ruban.transform, 0.5f, Ruban.Hide));
-        Set(MainMenu, "showMainMenuAnimationSequencer", Sequencer("ShowMainMenu", ruban.transform, 0.5f, () =>
+        AnimationSequencerController showMainMenu = Sequencer("ShowMainMenu", ruban.transform, 0.5f, () =>
         {
             logo.transform.localScale = Vector3.one;
             buttons.transform.localScale = Vector3.one;
             ribbon.fillAmount = 1;
+        }, Ruban.EnableButtons, MainMenu.ListenToInput);
+        showMainMenu.onStart.AddListener(() =>
+        {
             OnlineCanvas.SetActive(false);
-        }, Ruban.EnableButtons, MainMenu.ListenToInput));
+            ModelHolder.OnlineHolder.gameObject.SetActive(false);
+        });
+        Set(MainMenu, "showMainMenuAnimationSequencer", showMainMenu);
     }
 
     private void EnterOnline()
@@ -207,6 +212,7 @@ public partial class MainMenuScene
         Ruban.DisableButtons();
         Ruban.Hide();
         OnlineCanvas.SetActive(true);
+        ModelHolder.OnlineHolder.gameObject.SetActive(true);
         SingletonMB<UIOnlineManager>.Instance.EnterOnlineSection();
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for BrunoMikoski's AnimationSequencer plug-in: a component whose animation lasts `duration` seconds;
-// Play runs it (IsPlaying), then invokes onFinished; the scene wires onFinished as the editor did.
+// Play invokes onStart, runs it (IsPlaying), then invokes onFinished; the scene wires both as the editor did.
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
@@ -9,6 +9,7 @@ namespace BrunoMikoski.AnimationSequencer
     public class AnimationSequencerController : MonoBehaviour
     {
         public float duration = 0.5f;
+        public UnityEvent onStart = new UnityEvent();
         public UnityEvent onFinished = new UnityEvent();
         private Sequence playing;
 
@@ -17,6 +18,7 @@ namespace BrunoMikoski.AnimationSequencer
         public void Play()
         {
             Kill();
+            onStart.Invoke();
             playing = DOTween.Sequence().AppendInterval(duration);
             playing.OnComplete(() =>
             {

@@ -12,6 +12,7 @@ public class ServerGS : SingletonMB<ServerGS>, INetEventListener, INatPunchListe
     private readonly NetPacketProcessor netPacketProcessor = new NetPacketProcessor();
     private ServerMenuManager serverMenuManager;
     private long roomId;
+    private readonly HashSet<IPEndPoint> introducedClients = new HashSet<IPEndPoint>();
 
     public Property<int> Property_PlayerConnected = new(0);
     public int PlayersCount { get; private set; }
@@ -131,7 +132,8 @@ public class ServerGS : SingletonMB<ServerGS>, INetEventListener, INatPunchListe
         NetPeer peer = request.AcceptIfKey(roomId.ToString());
         if (peer != null)
         {
-            serverMenuManager.AddPlayer(peer);
+            // The host's own client connects locally, the others through the NAT introduction
+            serverMenuManager.AddPlayer(peer, !introducedClients.Contains(request.RemoteEndPoint));
         }
     }
 
@@ -173,5 +175,6 @@ public class ServerGS : SingletonMB<ServerGS>, INetEventListener, INatPunchListe
     public void OnNatIntroductionSuccess(IPEndPoint targetEndPoint, NatAddressType type, string token)
     {
         Debug.Log($"NatIntroductionSuccess Server. Client: {targetEndPoint}, type: {type}");
+        introducedClients.Add(targetEndPoint);
     }
 }

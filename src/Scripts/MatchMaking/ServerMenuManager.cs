@@ -24,7 +24,7 @@ public class ServerMenuManager
         LobbyState.Update(deltaTime);
     }
 
-    public void AddPlayer(NetPeer peer)
+    public void AddPlayer(NetPeer peer, bool isHost)
     {
         int playerId = 0;
         while (Players.ContainsKey(playerId))
@@ -32,7 +32,7 @@ public class ServerMenuManager
             playerId++;
         }
 
-        ServerPlayerMenu player = new ServerPlayerMenu(playerId, peer, GetFirstFreeSkin());
+        ServerPlayerMenu player = new ServerPlayerMenu(playerId, peer, GetFirstFreeSkin(isHost));
         peer.Tag = player;
         Players.Add(playerId, player);
     }
@@ -88,13 +88,14 @@ public class ServerMenuManager
         player.SetSkin(skinId);
     }
 
-    private int GetFirstFreeSkin()
+    // The host keeps its skin of the room, the others take the room's other skins
+    private int GetFirstFreeSkin(bool isHost)
     {
         List<int> skins = new List<int>();
         if (ClientMM.Instance.currentRoom != null)
         {
             skins.AddRange(ClientMM.Instance.currentRoom.GetSkinIndex()
-                .OrderBy(el => el.Key != ClientMM.Instance.NetPeerId)
+                .Where(el => (el.Key == ClientMM.Instance.NetPeerId) == isHost)
                 .Select(el => el.Value));
         }
         skins.AddRange(Enumerable.Range(0, SkinsCount));

@@ -100,6 +100,16 @@ public class UIOnlineManager : SingletonMB<UIOnlineManager>
 	private void PlayerInRoom(bool inRoom)
 	{
 		UIRoomsManager.PlayerInRoom(inRoom);
+		if (!inRoom && UIPlayerSelectionOnline.playersPlaceHolder.Count > 0)
+		{
+			// Back from a room to the rooms list
+			foreach (int index in UIPlayerSelectionOnline.GetPlaceHolderIndex(false))
+			{
+				UIPlayerSelectionOnline.RemovePlayerPlaceHolder(index);
+			}
+			UIPlayerSelectionOnline.LeaveRoom(true);
+			UIPlayerSelectionOnline.SetWaitingForPlayers();
+		}
 	}
 
 	private void RoomsState(CustomRoom[] customRooms)

@@ -254,7 +254,7 @@ public class ClientGS : SingletonMB<ClientGS>, INetEventListener, INatPunchListe
             GameType.Instance.SetMutliplayerGameModeData(multiplayerModeData);
 
             MatchInfoHolder.Instance.SetMatchInfo(packet.SceneName, LoadingSceneMode.Online, packet.PlayersInfo.ToList(), packet.ModeId);
-            LevelManager.Instance.GotoLevel("", false);
+            LevelManager.Instance.GotoLevel(packet.SceneName, false);
         }
     }
 

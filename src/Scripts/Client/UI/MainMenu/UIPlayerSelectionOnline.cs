@@ -1,6 +1,7 @@
 using FMODUnity;
 using DralaLio.UI;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -272,6 +273,23 @@ public class UIPlayerSelectionOnline : SingletonMB<UIPlayerSelectionOnline>
     {
         if (playersPlaceHolder.ContainsKey(index))
             return;
+
+        JoinScreenPlayer placeHolder = Instantiate(modelHolder.playerPanel, modelHolder.OnlineHolder);
+        placeHolder.Initialize(index);
+        StartCoroutine(SetPlaceHolderSkin(placeHolder, skinId));
+        playersPlaceHolder[index] = placeHolder;
+        if (isLocal)
+            MyPlaceHolder = placeHolder;
+
+        Color color = InputManagerHolder.Instance.GetSkinFromIndex(skinId).colorPalette.joinscreenBGColor;
+        JoinScreenUIManager.Instance.GetCurrentJoinScreenUI().StartAddPlayer(color, placeHolder, false, skipAnim);
+    }
+
+    IEnumerator SetPlaceHolderSkin(JoinScreenPlayer placeHolder, int skinId)
+    {
+        // After the model's own first-frame initialization, which gives it a default skin.
+        yield return new WaitForEndOfFrame();
+        placeHolder.SetSkin(skinId);
     }
     public void AddPlayer(int index, int oldIndex, int skinId, bool isLocal, bool skipAnim = false)
     {

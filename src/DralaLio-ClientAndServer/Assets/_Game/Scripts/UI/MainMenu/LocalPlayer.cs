@@ -54,7 +54,7 @@ public class LocalPlayer : IPlayerMenu {
             clientGS = SingletonMB<ClientGS>.Instance;
         }
 
-        clientGS.SendMenuInputs(right, left, false);
+        clientGS.SendMenuInputs(left, right, false);
         if (left) {
             MenuModel.leftArrow.Animate();
         }
