@@ -169,4 +169,18 @@ public static class Network
         game.Press(2, "UIVertical", -1);
         game.Press(2, "ButtonA");
     }
+
+    // From the main menu: the online section, then a room for 2 players, created once the rooms list shows.
+    public static bool CreateRoomOfTwo(Game game, SecondGame other)
+    {
+        EnterOnline(game);
+        if (!Until(game, () => game.Scene.RoomsManager.gameObject.activeSelf, other))
+        {
+            return false;
+        }
+        game.Press(2, "Left");
+        game.Press(2, "Left");
+        game.Press(2, "ButtonA");
+        return Until(game, () => game.Scene.PlayerSelectionOnline.playersPlaceHolder.Count == 1 && other.Rooms.Length == 1, other);
+    }
 }

@@ -14,12 +14,7 @@ public class OnlineMatchTests
         Game game = Menus.OpenMainMenu();
         MainMenuScene scene = game.Scene;
         UIPlayerSelectionOnline selection = scene.PlayerSelectionOnline;
-        Network.EnterOnline(game);
-        Assert.True(Network.Until(game, () => scene.RoomsManager.gameObject.activeSelf, other));
-        game.Press(2, "Left");
-        game.Press(2, "Left");
-        game.Press(2, "ButtonA");
-        Assert.True(Network.Until(game, () => other.Rooms.Length == 1, other));
+        Assert.True(Network.CreateRoomOfTwo(game, other));
         long roomId = other.Rooms[0].RoomID;
         int hostSkin = other.Rooms[0].GetSkinIndex()[scene.ClientMM.NetPeerId];
         other.JoinRoom(roomId);

@@ -33,13 +33,7 @@ public class OnlineRoomsTests
         using SecondGame other = new SecondGame();
         Game game = Menus.OpenMainMenu();
         MainMenuScene scene = game.Scene;
-        Network.EnterOnline(game);
-        Assert.True(Network.Until(game, () => scene.RoomsManager.gameObject.activeSelf, other));
-
-        game.Press(2, "Left");
-        game.Press(2, "Left");
-        game.Press(2, "ButtonA");
-        Assert.True(Network.Until(game, () => scene.PlayerSelectionOnline.playersPlaceHolder.Count == 1 && other.Rooms.Length == 1, other));
+        Assert.True(Network.CreateRoomOfTwo(game, other));
         CustomRoom room = other.Rooms[0];
         Assert.Equal(new[] { scene.ClientMM.NetPeerId, int.MinValue }, room.Slots);
         Assert.True(scene.ClientMM.IsRoomHost);
