@@ -10,8 +10,6 @@ namespace FMOD
     {
         public Guid Value;
 
-        public bool IsNull => Value == Guid.Empty;
-
         public override string ToString() => Value.ToString();
     }
 
@@ -103,8 +101,6 @@ namespace FMODUnity
             RuntimeManager.paths[reference.Guid.Value] = path;
             return reference;
         }
-
-        public override string ToString() => Path;
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -18,7 +18,6 @@ namespace Rewired
     {
         public int controllerId;
         public ControllerType controllerType;
-        public string controllerName;
     }
 
     public class Controller
@@ -239,7 +238,7 @@ namespace Rewired
             {
                 players.all.FirstOrDefault(p => p.controllers.joystickCount == 0)?.controllers.AddController(joystick, true);
             }
-            ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs { controllerId = id, controllerType = ControllerType.Joystick, controllerName = joystick.name });
+            ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs { controllerId = id, controllerType = ControllerType.Joystick });
         }
 
         public static void Unplug(int id)

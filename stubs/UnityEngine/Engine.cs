@@ -69,7 +69,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Space
     }
 
@@ -139,10 +138,6 @@ namespace UnityEngine
     {
     }
 
-    public class Texture2D : Texture
-    {
-    }
-
     public class Sprite : Object
     {
     }
@@ -186,11 +181,6 @@ namespace UnityEngine
         public void SetColor(string property, Color color)
         {
             properties[property] = color;
-        }
-
-        public Color GetColor(string property)
-        {
-            return properties.TryGetValue(property, out object value) ? (Color)value : default;
         }
     }
 

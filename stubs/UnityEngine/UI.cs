@@ -20,11 +20,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         public void Invoke()
         {
             foreach (UnityAction listener in listeners.ToArray())
@@ -163,7 +158,6 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
-        public int value;
     }
 
     public class ScrollRect : Behaviour
