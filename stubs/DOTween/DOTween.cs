@@ -32,7 +32,6 @@ namespace DG.Tweening
         internal bool started;
         internal bool active = true;
         internal bool relative;
-        internal Ease ease;
         internal UnityEngine.Object target;
         internal Action<bool> start;
         internal Action<float> apply;
@@ -185,7 +184,6 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T tween, Ease ease) where T : Tween
         {
-            tween.ease = ease;
             return tween;
         }
 

@@ -7,7 +7,6 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        public EventSystem eventSystem;
     }
 
     public interface ISelectHandler
@@ -43,7 +42,7 @@ namespace UnityEngine.EventSystems
             {
                 return;
             }
-            BaseEventData data = new BaseEventData { eventSystem = this };
+            BaseEventData data = new BaseEventData();
             foreach (ISelectHandler handler in selectedObject.GetComponents<ISelectHandler>())
             {
                 handler.OnSelect(data);
