@@ -25,6 +25,7 @@ public partial class MainMenuScene
         AnimatedLogo introLogo = Add<AnimatedLogo>(Node("Logo", intro), new { originalSize = Vector3.one });
         Set(introLogo, "idleLoopSequencer", Sequencer("IdleLoop", intro.transform, 2f));
         GameObject introPressA = Tmp("PressA", intro.transform, "Press A").gameObject;
+        Sequencer("ShowIntro", intro.transform, 0.5f, introLogo.PlayIdleLoop, () => introPressA.transform.localScale = Vector3.one).autoplayOnEnable = true;
 
         GameObject typeSelection = Node("TypeSelection", root);
         GameObject panel = Node("Panel", typeSelection);
@@ -41,7 +42,7 @@ public partial class MainMenuScene
             TypeSelection.GoToPlayerMatchMakingButton();
         });
         Set(TypeSelection, "typeSelectionMainButton", LocalButton.gameObject);
-        AnimationSequencerController showTypeSelection = Sequencer("ShowTypeSelection", panel.transform, 0.5f, typeLogo.PlayIdleLoop, () => buttons.transform.localScale = Vector3.one);
+        Sequencer("ShowTypeSelection", panel.transform, 0.5f, typeLogo.PlayIdleLoop, () => buttons.transform.localScale = Vector3.one).autoplayOnEnable = true;
 
         GameObject playerSelection = Node("PlayerSelectionCanvas", root);
         GameObject singlePlayer = Node("SinglePlayer", root, false);
@@ -69,9 +70,9 @@ public partial class MainMenuScene
             addPlayerSoundEvent = "event:/UI/AddPlayer",
             startGameSoundEvent = "event:/UI/StartGame"
         });
-        JoiningScreen.hideIntroSequencer = Sequencer("HideIntro", intro.transform, 0.5f, JoiningScreen.GoToScreenTypeSelection, showTypeSelection.Play, JoiningScreen.ListenInput);
+        JoiningScreen.hideIntroSequencer = Sequencer("HideIntro", intro.transform, 0.5f, JoiningScreen.GoToScreenTypeSelection, JoiningScreen.ListenInput);
         JoiningScreen.TypeSelectionToIntroSequencer = Sequencer("TypeSelectionToIntro", typeSelection.transform, 0.5f, JoiningScreen.GoToIntroScreen, JoiningScreen.ListenInput);
         JoiningScreen.TypeSelectionToPlayerSelectionSequencer = Sequencer("TypeSelectionToPlayerSelection", typeSelection.transform, 0.5f, () => TypeSelection.Show(false));
-        JoiningScreen.PlayerSelectionToTypeSelectionSequencer = Sequencer("PlayerSelectionToTypeSelection", playerSelection.transform, 0.5f, JoiningScreen.GoToScreenTypeSelectionFromPlayerSelection);
+        JoiningScreen.PlayerSelectionToTypeSelectionSequencer = Sequencer("PlayerSelectionToTypeSelection", playerSelection.transform, 0.8f, JoiningScreen.GoToScreenTypeSelectionFromPlayerSelection);
     }
 }

@@ -1,5 +1,7 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Screen = JoiningScreen.MainMenuScreen;
 
@@ -15,15 +17,42 @@ public class JoiningScreenTests
         return game;
     }
 
+    // The type selection is back with its buttons shown, the selection on `selected`, and UIVertical moves it down to `below`.
+    private static void AssertTypeSelectionShownAndNavigable(Game game, Button selected, Button below)
+    {
+        Assert.Equal(Screen.TypeSelection, game.Scene.JoiningScreen.CurrentScreen);
+        Assert.Equal(Vector3.one, game.Scene.JoiningScreen.typeSelectionButtons.transform.localScale);
+        Assert.Equal(selected.gameObject, EventSystem.current.currentSelectedGameObject);
+        game.Press(0, "UIVertical", -1);
+        Assert.Equal(below.gameObject, EventSystem.current.currentSelectedGameObject);
+    }
+
     [Fact]
-    public void LocalPlayersJoinGetReadyChooseAModeAndStartTheMatch()
+    public void LocalPlayersJoinLeaveBackToTheTypeSelectionThenJoinGetReadyChooseAModeAndStartTheMatch()
     {
         using LogLines log = new LogLines();
         Game game = OpenTypeSelection();
         JoiningScreen joining = game.Scene.JoiningScreen;
         Assert.Equal(Screen.TypeSelection, joining.CurrentScreen);
-        Assert.Equal(game.Scene.LocalButton.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+        Assert.Equal(game.Scene.LocalButton.gameObject, EventSystem.current.currentSelectedGameObject);
 
+        game.Press(0, "ButtonA");
+        game.Wait(1);
+        Assert.Equal(Screen.PlayerSelection, joining.CurrentScreen);
+        game.Press(0, "ButtonA");
+        game.Wait(1.5f);
+        game.Press(1, "ButtonA");
+        game.Wait(1.5f);
+        game.Press(1, "ButtonB");
+        game.Wait(1);
+        Assert.Equal(new[] { 0 }, joining.players.Keys);
+        Assert.Equal(Screen.PlayerSelection, joining.CurrentScreen);
+        game.Press(0, "ButtonB");
+        game.Wait(1.5f);
+        AssertTypeSelectionShownAndNavigable(game, game.Scene.LocalButton, game.Scene.TypeSingleButton);
+        Assert.Empty(joining.players);
+
+        game.Press(0, "UIVertical");
         game.Press(0, "ButtonA");
         game.Wait(1);
         Assert.Equal(Screen.PlayerSelection, joining.CurrentScreen);
@@ -52,7 +81,7 @@ public class JoiningScreenTests
     }
 
     [Fact]
-    public void SinglePlayerSelectionOpensItsModeSelectionAndBGoesBackToTheIntro()
+    public void SinglePlayerSelectionOpensItsModeSelectionAndBGoesBackToTheTypeSelectionThenTheIntro()
     {
         Game game = OpenTypeSelection();
         JoiningScreen joining = game.Scene.JoiningScreen;
@@ -68,7 +97,8 @@ public class JoiningScreenTests
         game.Press(0, "ButtonB");
         Assert.Equal(Screen.SinglePlayerSelection, joining.CurrentScreen);
         game.Press(0, "ButtonB");
-        Assert.Equal(Screen.TypeSelection, joining.CurrentScreen);
+        game.Wait(1);
+        AssertTypeSelectionShownAndNavigable(game, game.Scene.TypeSingleButton, game.Scene.TypeOnlineButton);
         game.Press(0, "ButtonB");
         game.Wait(1);
         Assert.Equal(Screen.Intro, joining.CurrentScreen);

@@ -253,7 +253,14 @@ public class JoinScreenPlayer : MonoBehaviour
                 switch (currentState)
                 {
                     case JoinScreenState.CHOOSING_COLOR:
-                        PlayerSelection.Instance.RemovePlayer(playerId);
+                        if (JoiningScreen.Instance != null)
+                        {
+                            JoiningScreen.Instance.RemovePlayer(playerId);
+                        }
+                        else
+                        {
+                            PlayerSelection.Instance.RemovePlayer(playerId);
+                        }
                         break;
                     case JoinScreenState.CUSTOMIZING_SKIN:
                         PlaySound(switchItem.Guid);
