@@ -1,6 +1,5 @@
 // The main menu scene, continued: the second main menu, JoiningScreen with its type selection (started with `-- JoiningScreen`).
 // MainMenuUI stays, disabled, with its input open, since the join-screen classes consult it.
-using BrunoMikoski.AnimationSequencer;
 using DralaLio.UI;
 using TMPro;
 using UnityEngine;
