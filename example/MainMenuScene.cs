@@ -222,7 +222,7 @@ public partial class MainMenuScene
         GameObject scrollView = Node("ScrollView", credits);
         ScrollRect scrollRect = Add<ScrollRect>(scrollView);
         Tmp("Content", scrollView.transform, "DralaLio - a party game. Design, code, art and sound by the DralaLio team.");
-        Credits = Add<Credits>(credits, new { scrollSpeed = -0.2f, pauseTime = 1f, pauseAtEnd = 2f, scrollRect });
+        Credits = Add<Credits>(credits, new { scrollSpeed = 0.2f, pauseTime = 1f, pauseAtEnd = 2f, scrollRect });
         Credits.showCreditsAnimationSequencer = Sequencer("ShowCredits", credits.transform, 0.5f, () => Credits.transform.position = Vector3.zero, MainMenu.ListenToInput);
         Credits.hideCreditsAnimationSequencer = Sequencer("HideCredits", credits.transform, 0.5f, () => Credits.gameObject.SetActive(false), () => Ruban.PlayShowRubanIntro());
         Set(MainMenu, "creditsMenu", Credits);

@@ -81,6 +81,39 @@ public class JoiningScreenTests
     }
 
     [Fact]
+    public void BFromModeSelectionTakesPlayersOfAnyControllersBackNotReadyAndSpaceFillsTheFreeIds()
+    {
+        Game game = OpenTypeSelection();
+        JoiningScreen joining = game.Scene.JoiningScreen;
+        game.Press(0, "ButtonA");
+        game.Wait(1);
+        foreach (int controller in new[] { 1, 3 })
+        {
+            game.Press(controller, "ButtonA");
+            game.Wait(1.5f);
+        }
+        for (int i = 0; i < 4; i++)
+        {
+            game.Press(1, "ButtonA");
+            game.Press(3, "ButtonA");
+        }
+        game.Wait(3);
+        Assert.Equal(Screen.ModeSelection, joining.CurrentScreen);
+
+        game.Press(1, "ButtonB");
+        game.Wait(2);
+        Assert.Equal(Screen.PlayerSelection, joining.CurrentScreen);
+        Assert.DoesNotContain(joining.players.Values, player => player.ready);
+
+        for (int i = 0; i < 2; i++)
+        {
+            game.Run("key Space");
+            game.Wait(1.5f);
+        }
+        Assert.Equal(new[] { 0, 1, 2, 3 }, joining.players.Keys.OrderBy(id => id));
+    }
+
+    [Fact]
     public void SinglePlayerSelectionOpensItsModeSelectionAndBGoesBackToTheTypeSelectionThenTheIntro()
     {
         Game game = OpenTypeSelection();
@@ -103,5 +136,16 @@ public class JoiningScreenTests
         game.Wait(1);
         Assert.Equal(Screen.Intro, joining.CurrentScreen);
         Assert.True(joining.canvasIntro.activeSelf);
+
+        using LogLines log = new LogLines();
+        game.Press(0, "ButtonA");
+        game.Wait(1.5f);
+        game.Press(0, "ButtonA");
+        game.Press(0, "ButtonA");
+        game.Press(0, "Right");
+        game.Wait(0.5f);
+        game.Press(0, "ButtonA");
+        Assert.Equal(2, MatchInfoHolder.Instance.GetMatchInfo().ModeId);
+        Assert.Contains("Loading scene Sumo_Volcano", log);
     }
 }

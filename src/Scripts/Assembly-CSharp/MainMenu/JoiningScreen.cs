@@ -313,8 +313,9 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 			int count = players.Count;
 			if (count < 4 && SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().ReadyToRemove())
 			{
-				AddPlayer("Player" + (count + 1), count);
-				players[count].ToggleReady();
+				int id = Enumerable.Range(0, 4).First((int i) => !players.ContainsKey(i));
+				AddPlayer("Player" + (id + 1), id);
+				players[id].ToggleReady();
 			}
 		}
 		foreach (OfflinePlayer value3 in players.Values)
@@ -435,6 +436,7 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 			GoToModeSelection();
 			break;
 		case MainMenuScreen.FadeLoading:
+		case MainMenuScreen.FadeLoadingSinglePlayer:
 			GoToStartMatch();
 			break;
 		case MainMenuScreen.SinglePlayerSelection:
@@ -496,10 +498,9 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 		canvasIntro.SetActive(value: false);
 		modeSelection.gameObject.SetActive(value: false);
 		transitionBetweenMenuCoroutine = StartCoroutine(EndTransition(SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().StartHideModeSelectionSequence()));
-		for (int i = 0; i < players.Count; i++)
+		foreach (OfflinePlayer value in players.Values)
 		{
-			Player playerByIndex = ReInput.players.GetPlayer(i);
-			players[playerByIndex.id].ReadyDisable();
+			value.ReadyDisable();
 		}
 		holdProgress.value = 0f;
 	}
@@ -558,7 +559,7 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 
 	protected void GoToStartMatch()
 	{
-		int currentModeId = modeSelection.GetCurrentModeId();
+		int currentModeId = (CurrentScreen == MainMenuScreen.SinglePlayerModeSelection ? singlePlayerModeSelection : modeSelection).GetCurrentModeId();
 		MultiplayerModeData multiplayerModeData = gameModeInventory.MultiplayerModes[currentModeId];
 		SingletonMB<GameType>.Instance.InitializeGameModeData(multiplayerModeData);
 		multiplayerModeData = SingletonMB<GameType>.Instance.gameModeData;

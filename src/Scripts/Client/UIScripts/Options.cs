@@ -43,7 +43,7 @@ namespace DralaLio.UI
 
         public bool IsTransitionPlaying()
         {
-            return !showOptionsAnimationSequencer.IsPlaying && !hideOptionsAnimationSequencer.IsPlaying;
+            return showOptionsAnimationSequencer.IsPlaying || hideOptionsAnimationSequencer.IsPlaying;
         }
 
         public void PlayShowOptions()
@@ -162,14 +162,14 @@ namespace DralaLio.UI
             int sfxEnable = PlayerPrefs.GetInt("SFXEnable");
             if (sfxEnable == 2)
             {
-                // Currenly enabled turn it off
+                // Currenly disabled turn it on
                 PlayerPrefs.SetInt("SFXEnable", 1);
-                SingletonMB<SoundManagerDralaLio>.Instance.soundPlayer.mute = true;
+                SingletonMB<SoundManagerDralaLio>.Instance.soundPlayer.mute = false;
             }
             else if (sfxEnable == 1 || sfxEnable == 0 )
             {
                 PlayerPrefs.SetInt("SFXEnable", 2);
-                SingletonMB<SoundManagerDralaLio>.Instance.soundPlayer.mute = false;
+                SingletonMB<SoundManagerDralaLio>.Instance.soundPlayer.mute = true;
             }
         }
 

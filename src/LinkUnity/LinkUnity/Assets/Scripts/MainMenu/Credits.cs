@@ -28,7 +28,7 @@ namespace DralaLio.UI
 
         public bool IsTransitionPlaying()
         {
-            return !showCreditsAnimationSequencer.IsPlaying && !hideCreditsAnimationSequencer.IsPlaying;
+            return showCreditsAnimationSequencer.IsPlaying || hideCreditsAnimationSequencer.IsPlaying;
         }
 
         public void PlayShowCredits()
@@ -61,7 +61,7 @@ namespace DralaLio.UI
                 }
                 
                 // Calculate new scroll position
-                scrollRect.verticalNormalizedPosition += scrollSpeed * Time.deltaTime;
+                scrollRect.verticalNormalizedPosition -= scrollSpeed * Time.deltaTime;
 
                 // Check if scroll has reached the end
                 if (scrollRect.verticalNormalizedPosition <= 0)

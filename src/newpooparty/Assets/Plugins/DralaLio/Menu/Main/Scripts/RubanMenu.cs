@@ -27,7 +27,7 @@ namespace DralaLio.UI
 			ruban.fillAmount = 0;
 		}
 
-		public bool IsTransitionPlaying(){ return !showRubanfromIntroAnimationSequencer.IsPlaying && !hideRubantoIntroAnimationSequencer.IsPlaying; }
+		public bool IsTransitionPlaying(){ return showRubanfromIntroAnimationSequencer.IsPlaying || hideRubantoIntroAnimationSequencer.IsPlaying; }
 		
 		public void PlayShowRubanIntro()
 		{

@@ -30,9 +30,9 @@ namespace DralaLio.UI
         public void OpenPlayerSelection()
         {
             players = new Dictionary<int, OfflinePlayer>();
+            availableIds = new List<int>() { 0, 1, 2, 3 };
             ToggleShouldHoldStart(false);
             holdStartFill.fillAmount = 0;
-            availableIds = new List<int>() { 0, 1, 2, 3 };
             if (MainMenuUI.Instance.isSinglePlayer)
             {
                 botsText.gameObject.SetActive(false);
