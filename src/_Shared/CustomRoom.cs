@@ -18,19 +18,19 @@ public class CustomRoom {
 
     #region Methods
 
-    public static void Serialize(NetDataWriter writer, CustomRoom variable) {
-        writer.Put(variable.RoomID);
-        writer.PutArray(variable.Slots);
-        writer.Put(variable.currentRoomHost);
+    public static void Serialize(NetDataWriter writer, CustomRoom room) {
+        writer.Put(room.RoomID);
+        writer.PutArray(room.Slots);
+        writer.Put(room.currentRoomHost);
 
-        int[] skinsIndex = new int[variable.reservedSkinsIndex.Count];
-        variable.reservedSkinsIndex.Keys.CopyTo(skinsIndex, 0);
+        int[] skinsIndex = new int[room.reservedSkinsIndex.Count];
+        room.reservedSkinsIndex.Keys.CopyTo(skinsIndex, 0);
         Array.Sort(skinsIndex);
 
         int[] skins = new int[skinsIndex.Length];
 
         for (int i = 0; i < skins.Length; i++) {
-            skins[i] = variable.reservedSkinsIndex[skinsIndex[i]];
+            skins[i] = room.reservedSkinsIndex[skinsIndex[i]];
         }
 
         writer.PutArray(skinsIndex);
@@ -42,24 +42,24 @@ public class CustomRoom {
     }
 
     public static CustomRoom Deserialize(NetDataReader reader) {
-        CustomRoom tmp = new CustomRoom();
+        CustomRoom room = new CustomRoom();
 
-        tmp.RoomID = reader.GetLong();
-        tmp.Slots = reader.GetIntArray();
-        tmp.currentRoomHost = reader.GetInt();
+        room.RoomID = reader.GetLong();
+        room.Slots = reader.GetIntArray();
+        room.currentRoomHost = reader.GetInt();
 
         int[] skinsIndex = reader.GetIntArray();
         int[] skins = reader.GetIntArray();
 
         int count = Math.Min(skinsIndex.Length, skins.Length);
         for (int i = 0; i < count; i++) {
-            if (tmp.reservedSkinsIndex.ContainsKey(skinsIndex[i])) {
+            if (room.reservedSkinsIndex.ContainsKey(skinsIndex[i])) {
                 continue;
             }
-            tmp.reservedSkinsIndex.Add(skinsIndex[i], skins[i]);
+            room.reservedSkinsIndex.Add(skinsIndex[i], skins[i]);
         }
 
-        return tmp;
+        return room;
     }
 
     #endregion

@@ -119,18 +119,18 @@ public class ClientMM : SingletonMB<ClientMM>, INetEventListener
 
     public void RoomStarted()
     {
-        MMPackets.MM_RoomStarted startRoomReq = new();
-        netClient.FirstPeer.Send(netPacketProcessor.Write(startRoomReq), DeliveryMethod.ReliableOrdered);
+        MMPackets.MM_RoomStarted roomStartedReq = new();
+        netClient.FirstPeer.Send(netPacketProcessor.Write(roomStartedReq), DeliveryMethod.ReliableOrdered);
     }
 
     public void RoomIsReady(long roomId, int port)
     {
-        MMPackets.MM_RoomReady startRoomReq = new()
+        MMPackets.MM_RoomReady roomReadyReq = new()
         {
             RoomId = roomId,
             Port = port
         };
-        netClient.FirstPeer.Send(netPacketProcessor.Write(startRoomReq), DeliveryMethod.ReliableOrdered);
+        netClient.FirstPeer.Send(netPacketProcessor.Write(roomReadyReq), DeliveryMethod.ReliableOrdered);
     }
 
 

@@ -83,14 +83,14 @@ public class LobbyState_StartGame : LobbyStateBase
 
         int idGameMode = SingletonMB<UIPlayerSelectionOnline>.Instance.onlineHolder.GetCurrentModeId();
         MultiplayerModeData gameMode = SingletonMB<GameModeInventory>.Instance.MultiplayerModes[idGameMode];
-        List<PlayerMatchInfo> ids = lobby.Players.Values.Select(el => el.GetPlayerMatchInfo()).ToList();
+        List<PlayerMatchInfo> playersInfos = lobby.Players.Values.Select(el => el.GetPlayerMatchInfo()).ToList();
         SingletonMB<GameType>.Instance.InitializeGameModeData(gameMode);
         gameMode = SingletonMB<GameType>.Instance.gameModeData;
         string sceneName = SingletonMB<GameType>.Instance.GetSceneName(gameMode);
 
-        SingletonMB<MatchInfoHolder>.Instance.SetMatchInfo(sceneName, LoadingSceneMode.Online, ids,idGameMode);
+        SingletonMB<MatchInfoHolder>.Instance.SetMatchInfo(sceneName, LoadingSceneMode.Online, playersInfos,idGameMode);
 
         LevelManager.Instance.GotoLevel(sceneName);
-        ServerGS.WaitingForServerToLoadScene(sceneName, ids,SingletonMB<GameModeInventory>.Instance.GetIdFromMode(gameMode));
+        ServerGS.WaitingForServerToLoadScene(sceneName, playersInfos,SingletonMB<GameModeInventory>.Instance.GetIdFromMode(gameMode));
     }
 }

@@ -72,12 +72,12 @@ public class ServerGS : SingletonMB<ServerGS>, INetEventListener, INatPunchListe
         Send(packet, DeliveryMethod.ReliableOrdered);
     }
 
-    public void WaitingForServerToLoadScene(string sceneName, List<PlayerMatchInfo> ids, int modeId)
+    public void WaitingForServerToLoadScene(string sceneName, List<PlayerMatchInfo> playersInfos, int modeId)
     {
         GSPackets.GS_MatchInfo packet = new GSPackets.GS_MatchInfo()
         {
             SceneName = sceneName,
-            PlayersInfo = ids.ToArray(),
+            PlayersInfo = playersInfos.ToArray(),
             ModeId = modeId
         };
         Send(packet, DeliveryMethod.ReliableOrdered);

@@ -25,8 +25,7 @@ public class AudioOption : MonoBehaviour
         sfxVolumeSlider.onValueChanged.AddListener(OnSFXVolumeChanged);
         musicVolumeSlider.onValueChanged.AddListener(OnMusicVolumeChanged);
 
-        float volume = 10;
-        RuntimeManager.StudioSystem.getParameterByName("Music Volume", out volume);
+        RuntimeManager.StudioSystem.getParameterByName("Music Volume", out float volume);
         musicVolumeSlider.value = volume / 10 * 5;
         RuntimeManager.StudioSystem.getParameterByName("SFX Volume", out volume);
         sfxVolumeSlider.value = volume / 10 * 5;
@@ -107,8 +106,8 @@ public class AudioOption : MonoBehaviour
 
     public void ToggleSFX()
     {
-        int musicStatut = PlayerPrefs.GetInt("SFXEnable");
-        if (musicStatut == 2) //true -> false
+        int sfxStatut = PlayerPrefs.GetInt("SFXEnable");
+        if (sfxStatut == 2) //true -> false
         {
             blockSFX.gameObject.SetActive(false);
 
@@ -118,7 +117,7 @@ public class AudioOption : MonoBehaviour
             
             DralaLioEvent.Trigger(DralaLioEventTypes.EnableSFX);
         }
-        else if (musicStatut == 1 || musicStatut == 0) //false->true
+        else if (sfxStatut == 1 || sfxStatut == 0) //false->true
         {
             blockSFX.gameObject.SetActive(true);
             PlayerPrefs.SetInt("SFXEnable", 2);

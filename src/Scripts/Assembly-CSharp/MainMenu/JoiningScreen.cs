@@ -262,14 +262,14 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 		}
 		if (SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().addPlayer == null)
 		{
-			bool flag = true;
+			bool allPlayersReady = true;
 			if (players.Count >= 2)
 			{
-				foreach (OfflinePlayer value in players.Values)
+				foreach (OfflinePlayer player in players.Values)
 				{
-					if (!value.ready)
+					if (!player.ready)
 					{
-						flag = false;
+						allPlayersReady = false;
 					}
 				}
 			}
@@ -284,24 +284,24 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 			}
 			if (players.Count >= 2)
 			{
-				foreach (OfflinePlayer value2 in players.Values)
+				foreach (OfflinePlayer player in players.Values)
 				{
-					if (!value2.ready)
+					if (!player.ready)
 					{
-						flag = false;
+						allPlayersReady = false;
 					}
 				}
-				if (flag && !waitingForNextScreenAfterReady)
+				if (allPlayersReady && !waitingForNextScreenAfterReady)
 				{
 					waitingForNextScreenAfterReady = true;
 					waitStartTime = Time.time;
 				}
-				if (flag && waitingForNextScreenAfterReady && Time.time - waitStartTime > delayBetweenReadyAndNextScreen)
+				if (allPlayersReady && waitingForNextScreenAfterReady && Time.time - waitStartTime > delayBetweenReadyAndNextScreen)
 				{
 					GoToScreen(MainMenuScreen.ModeSelection);
 					waitingForNextScreenAfterReady = false;
 				}
-				if ((!flag || !(Time.time - waitStartTime > delayBetweenReadyAndNextScreen)) && isDemo)
+				if ((!allPlayersReady || !(Time.time - waitStartTime > delayBetweenReadyAndNextScreen)) && isDemo)
 				{
 					playerSelectionMessage.gameObject.SetActive(value: true);
 					holdProgress.gameObject.SetActive(value: false);
@@ -318,11 +318,11 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 				players[id].ToggleReady();
 			}
 		}
-		foreach (OfflinePlayer value3 in players.Values)
+		foreach (OfflinePlayer player in players.Values)
 		{
-			if (value3 != null)
+			if (player != null)
 			{
-				value3.Update();
+				player.Update();
 			}
 		}
 	}
@@ -410,9 +410,9 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 
 	private void HoldButton()
 	{
-		float num = Mathf.Clamp01(input.ButtonATimePressed() / timeNeededOnHold);
-		holdProgress.value = num;
-		if ((int)num == 1)
+		float holdRatio = Mathf.Clamp01(input.ButtonATimePressed() / timeNeededOnHold);
+		holdProgress.value = holdRatio;
+		if ((int)holdRatio == 1)
 		{
 			GoToScreen(MainMenuScreen.FadeLoading);
 		}
@@ -498,9 +498,9 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 		canvasIntro.SetActive(value: false);
 		modeSelection.gameObject.SetActive(value: false);
 		transitionBetweenMenuCoroutine = StartCoroutine(EndTransition(SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().StartHideModeSelectionSequence()));
-		foreach (OfflinePlayer value in players.Values)
+		foreach (OfflinePlayer player in players.Values)
 		{
-			value.ReadyDisable();
+			player.ReadyDisable();
 		}
 		holdProgress.value = 0f;
 	}

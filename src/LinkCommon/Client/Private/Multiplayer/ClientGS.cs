@@ -55,8 +55,8 @@ public class ClientGS : SingletonMB<ClientGS>, INetEventListener, INatPunchListe
     public static ClientGS GetOrCreate()
     {
         if (Instance != null) return Instance;
-        GameObject serverInstance = new GameObject("ClientGS");
-        return serverInstance.AddComponent<ClientGS>();
+        GameObject clientInstance = new GameObject("ClientGS");
+        return clientInstance.AddComponent<ClientGS>();
     }
 
     protected override void Initialize()

@@ -119,14 +119,14 @@ namespace DralaLio.UI
                     Player player = ReInput.players.GetPlayer(i);
                     if (player.GetButtonDown("ButtonA"))
                     {
-                        int j = players.Count;
+                        int playerCount = players.Count;
 
                         if (IsControllerAssigned(player.id) || availableIds.Count <= 0 || !JoinScreenUIManager.Instance.GetCurrentJoinScreenUI().ReadyToRemove())
                         {
                             continue;
                         }
 
-                        AddPlayer($"Player{j + 1}", availableIds[0], player.id);
+                        AddPlayer($"Player{playerCount + 1}", availableIds[0], player.id);
                     }
                 }
             }
@@ -140,14 +140,14 @@ namespace DralaLio.UI
                     {
                         if (GetBotCount() < 3)
                         {
-                            int status = players.Count;
+                            int playerCount = players.Count;
 
-                            if (status >= 4 || availableIds.Count <= 0 || !JoinScreenUIManager.Instance.GetCurrentJoinScreenUI().ReadyToRemove())
+                            if (playerCount >= 4 || availableIds.Count <= 0 || !JoinScreenUIManager.Instance.GetCurrentJoinScreenUI().ReadyToRemove())
                             {
                                 continue;
                             }
                             int id = availableIds[0];
-                            AddPlayer($"Player{status + 1}", id, -1, isPlayerBot: true);
+                            AddPlayer($"Player{playerCount + 1}", id, -1, isPlayerBot: true);
                             players[id].ToggleReady();
                         }
                     }
@@ -215,16 +215,16 @@ namespace DralaLio.UI
             }
             else
             {
-                bool value = true;
+                bool allPlayersReady = true;
                 foreach (var item in players.Values)
                 {
                     if (!item.ready)
                     {
-                        value = false;
+                        allPlayersReady = false;
                     }
                 }
 
-                if (value && players.Count >= 2 && GetPlayerCount() >= 1)
+                if (allPlayersReady && players.Count >= 2 && GetPlayerCount() >= 1)
                 {
                     ToggleShouldHoldStart(true);
                 }
