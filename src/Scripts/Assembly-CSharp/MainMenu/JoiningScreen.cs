@@ -310,8 +310,7 @@ public class JoiningScreen : SingletonMB<JoiningScreen>
 		}
 		if (Input.GetKeyDown(KeyCode.Space))
 		{
-			int count = players.Count;
-			if (count < 4 && SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().ReadyToRemove())
+			if (players.Count < 4 && SingletonMB<JoinScreenUIManager>.Instance.GetCurrentJoinScreenUI().ReadyToRemove())
 			{
 				int id = Enumerable.Range(0, 4).First((int i) => !players.ContainsKey(i));
 				AddPlayer("Player" + (id + 1), id);

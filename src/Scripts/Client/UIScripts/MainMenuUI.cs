@@ -452,8 +452,7 @@ namespace DralaLio.UI
             SingletonMB<GameType>.Instance.InitializeGameModeData(modeData);
 
             SingletonMB<GameType>.Instance.InitializeGameScene();
-            var tempModeData = SingletonMB<GameType>.Instance.gameModeData;
-            string sceneName = SingletonMB<GameType>.Instance.GetSceneName(tempModeData);
+            string sceneName = SingletonMB<GameType>.Instance.GetSceneName(SingletonMB<GameType>.Instance.gameModeData);
 
             // set mode parameter to match it's game mode (map)
             RuntimeManager.StudioSystem.setParameterByName("Game Mode (map)", (float)SingletonMB<GameType>.Instance.gameModeData.multiplayerGameMode);

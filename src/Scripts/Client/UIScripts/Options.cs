@@ -124,8 +124,7 @@ namespace DralaLio.UI
 
         public Language UpdateLanguageText(Language language, bool next = true)
         {
-            int testValue = 0;
-            testValue = (int)language;
+            int testValue = (int)language;
 
             if (next)
             {
@@ -141,10 +140,9 @@ namespace DralaLio.UI
                 testValue = 0;
             }
 
-            int value = testValue;
-            if (System.Enum.IsDefined(typeof(Language), value))
+            if (System.Enum.IsDefined(typeof(Language), testValue))
             {
-                return (Language)value;
+                return (Language)testValue;
             }
             else
             {

@@ -405,8 +405,7 @@ public class UIPlayerSelectionOnline : SingletonMB<UIPlayerSelectionOnline>
             else
             {
                 Debug.Log("LEU LEU");
-                int index = id;
-                AddPlayersWaiting(index, RoomActions.Join);
+                AddPlayersWaiting(id, RoomActions.Join);
                 if (playersUsed.Contains(id))
                     playersUsed.Remove(id);
             }
@@ -429,9 +428,8 @@ public class UIPlayerSelectionOnline : SingletonMB<UIPlayerSelectionOnline>
                 Debug.Log("Spoted");
                 continue;
             }
-            int index = peerId;
             int skinId = skins[peerId];
-            AddPlayerPlaceHolder(index, skinId, false, true);
+            AddPlayerPlaceHolder(peerId, skinId, false, true);
         }
     }
 

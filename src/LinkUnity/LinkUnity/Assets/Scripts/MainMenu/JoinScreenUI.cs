@@ -501,7 +501,7 @@ namespace DralaLio.UI
                         Vector2 playerScreenPos = RectTransformUtility.WorldToScreenPoint(Camera.main,playerPos[i]);
                         modeSelectionPlayerPanels[i].playerModel.transform.position =
                             modeSelectionPlayerPanels[i].playerModel.lastPos;
-                        modeSelectionPlayerPanels[i].playerModel.transform.localScale = new Vector3(1,1,1);
+                        modeSelectionPlayerPanels[i].playerModel.transform.localScale = Vector3.one;
                     }
                 }
                 else

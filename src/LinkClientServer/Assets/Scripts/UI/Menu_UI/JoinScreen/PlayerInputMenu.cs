@@ -93,13 +93,11 @@ public class PlayerInputMenu : IPlayerInputMenu
     
     public bool GetOkTrigger()
     {
-        var input = player.GetButtonDown(OkInputName);
-        return input;
+        return player.GetButtonDown(OkInputName);
     }
     
     public bool GetBackTrigger()
     {
-        var input = player.GetButtonDown(BackInputName);
-        return input;
+        return player.GetButtonDown(BackInputName);
     }
 }
