@@ -2,7 +2,7 @@ using System.Linq;
 using Rewired;
 using Xunit;
 
-// Job 11: controller reconnection by ControllerDisconnectHandler, through the start's scene.
+// Controller reconnection by ControllerDisconnectHandler, through the start's scene.
 public class ControllerReconnectionTests
 {
     private static bool Holds(int player, int joystick) => ReInput.players.GetPlayer(player).controllers.Controllers.Contains(ReInput.GetJoystick(joystick));

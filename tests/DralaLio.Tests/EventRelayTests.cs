@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 10: the host's ServerSenderOnline calls go through ServerGS over loopback to each ClientGS and its listener.
+// The host's ServerSenderOnline calls go through ServerGS over loopback to each ClientGS and its listener.
 public class EventRelayTests : IDisposable
 {
     private const long RoomId = 4242;

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using Screen = JoiningScreen.MainMenuScreen;
 
-// Job 7: the type-selection menu, JoiningScreen, through the start's scene started with `-- JoiningScreen`.
+// The type-selection menu, JoiningScreen, through the start's scene started with `-- JoiningScreen`.
 public class JoiningScreenTests
 {
     private static Game OpenTypeSelection()

@@ -4,7 +4,7 @@ using DralaLio.UI;
 using UnityEngine;
 using Xunit;
 
-// Jobs 4 to 6: local player selection, mode selection and match start, single player, through the start's scene.
+// Local player selection, mode selection and match start, single player, through the start's scene.
 public class LocalPlayTests
 {
     private static Color SkinColour(int skin) => InputManagerHolder.Instance.GetSkinFromIndex(skin).colorPalette.joinscreenBGColor;

@@ -6,7 +6,7 @@ using Rewired;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 to 3: the title and main menu, the credits, the options, through the start's scene.
+// The title and main menu, the credits, the options, through the start's scene.
 public class MainMenuTests
 {
     private static (Game game, MainMenuScene scene) OpenMainMenu()

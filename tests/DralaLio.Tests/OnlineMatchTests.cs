@@ -3,7 +3,7 @@ using DralaLio.Networking;
 using LinkServer;
 using Xunit;
 
-// Job 9: from a full online room to the match, the start's game as host and a second game on the network.
+// From a full online room to the match, the start's game as host and a second game on the network.
 public class OnlineMatchTests
 {
     [Fact]

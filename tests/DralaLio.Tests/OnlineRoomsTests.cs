@@ -2,7 +2,7 @@ using System.Linq;
 using DralaLio.UI;
 using Xunit;
 
-// Job 8: the online rooms, through the start's scene, with and without the matchmaking server stand-in.
+// The online rooms, through the start's scene, with and without the matchmaking server stand-in.
 public class OnlineRoomsTests
 {
     [Fact]
